@@ -14,6 +14,7 @@ public class AppVersionDisplay : MonoBehaviour
         {
             versionText.text = "Beta Version " + Application.version;
         }
+        StartCoroutine(CheckVersion());
     }
 
     /// <summary>

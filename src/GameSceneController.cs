@@ -772,7 +772,7 @@ public class GameSceneController : BaseSceneController
         }
 
 
-        string ownerName = "";
+        string ownerName = room.GetVariable($"V{choice}Owner")?.GetStringValue();
 
         // **Without an owner the vote cannot be recorded**
         if (string.IsNullOrEmpty(ownerName))
@@ -1524,8 +1524,8 @@ public class GameSceneController : BaseSceneController
         string acronymOwner = null;
         if (buttonIndex >= 1 && buttonIndex <= 20)
         {
-            string ownerVariable = $"Variable{buttonIndex}";
-            acronymOwner = room.GetVariable(ownerVariable)?.Name;
+            string ownerVariable = $"V{buttonIndex}Owner";
+            acronymOwner = room.GetVariable(ownerVariable)?.GetStringValue();
 
 
         }

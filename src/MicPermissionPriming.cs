@@ -6,6 +6,7 @@ public class MicPermissionPriming : MonoBehaviour
 
     void Start()
     {
+        StartCoroutine(PrimeMicrophone());
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ public class WebGLKeyboardManager : MonoBehaviour
     // Called from input fields when selected
     public void OpenKeyboardForField(TMP_InputField inputField)
     {
+        activeInputField = inputField;
         // No JS keyboard. Just log this event for desktop/editor testing.
         Debug.Log($"Keyboard would open for: {inputField.name} (Editor only)");
     }
