@@ -130,6 +130,8 @@ unmuteIcon.SetActive(manuallyPaused);
 
     private IEnumerator CrossfadeMusic(AudioClip newTrack)
     {
+        // Cleared until the new track plays, so Update starts one crossfade per ended track.
+        isPlaying = false;
         float fadeDuration = 1.5f;
         float elapsedTime = 0f;
         // Fades out from the actual volume so there is no jump.
@@ -146,6 +148,7 @@ unmuteIcon.SetActive(manuallyPaused);
         // Switch to new track
         audioSource.clip = newTrack;
         audioSource.Play();
+        isPlaying = true;
 
         // Fade in new track
         elapsedTime = 0f;
