@@ -21,7 +21,7 @@ public class GlobalManager : MonoBehaviour
 
     public string host = "game-server.example";
     public int port = 9933;
-    public string zoneName = "AcroRage-Clean";
+    public string zone = "AcroRage-Clean";
 
     void Awake()
     {
@@ -45,7 +45,7 @@ public class GlobalManager : MonoBehaviour
         ConfigData connectionConfig = new ConfigData();
         connectionConfig.Host = host;
         connectionConfig.Port = port;
-        connectionConfig.Zone = zoneName;
+        connectionConfig.Zone = zone;
         sfs.Connect(connectionConfig);
     }
 
@@ -58,7 +58,7 @@ public class GlobalManager : MonoBehaviour
     {
         if ((bool)evt.Params["success"])
         {
-            sfs.Send(new LoginRequest(playerName, "", zoneName));
+            sfs.Send(new LoginRequest(playerName, "", zone));
         }
         else
         {

@@ -1,4 +1,5 @@
 using System.Net.Http;
+using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -95,16 +96,16 @@ public class WebTests : GameTest
     }
 
     [Fact]
-    public void VoicemailListShowsTheRoomsMessagesNewestFirstAndPlaysThem()
+    public async Task VoicemailListShowsTheRoomsMessagesNewestFirstAndPlaysThem()
     {
         string web = StartWeb();
         AudioClip clip = AudioClip.Create("hi", 800, 1, 8000, false);
         clip.SetData(new[] { 0.5f }, 0);
         using (HttpClient http = new HttpClient())
             foreach (var (player, room) in new[] { ("bob", "General (PG)"), ("carol", "General (PG)"), ("dave", "Other") })
-                http.PostAsync(web + "/auth/voicemail/upload.php", new MultipartFormDataContent {
+                (await http.PostAsync(web + "/auth/voicemail/upload.php", new MultipartFormDataContent {
                     { new StringContent(player), "player" }, { new StringContent(room), "room" }, { new StringContent(player + ".wav"), "filename" },
-                    { new ByteArrayContent(WavUtility.FromAudioClip(clip)), "file", player + ".wav" } }).Result.EnsureSuccessStatusCode();
+                    { new ByteArrayContent(WavUtility.FromAudioClip(clip)), "file", player + ".wav" } })).EnsureSuccessStatusCode();
 
         Scene();
         Transform list = Get<Transform>("VoicemailList");
