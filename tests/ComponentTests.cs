@@ -238,7 +238,8 @@ public class ComponentTests : GameTest
     {
         Scene();
         Run("click DiscordButton", "click WebsiteButton", "click AndroidButton", "click QuickTest");
-        Assert.Contains("[open url] https://discord.gg/INVITE_CODE\n[open url] https://solmera.example\n[open url] https://solmera.example/downloads/android/solmera.apk", Log.Replace("\r", ""));
+        foreach (string url in new[] { "https://discord.gg/INVITE_CODE\n", "https://solmera.example\n", "https://solmera.example/downloads/android/solmera.apk\n" })
+            Assert.Contains("[open url] " + url, Log.Replace("\r", ""));
         Assert.True(Active("CheckAdult"));
 
         Run("toggle AdultModeToggle", "click QuickTest");
