@@ -30,13 +30,13 @@ namespace Example
             // About 30 frames a second while no line comes; the end of the input quits.
             while (!Host.quitRequested)
             {
+                Host.Frame(1f / 30f);
                 if (lines.TryTake(out string line, 33))
                 {
                     Console.WriteLine("> " + line);
                     GameScene.Run(line);
                 }
                 else if (lines.IsCompleted) Application.Quit();
-                Host.Frame(1f / 30f);
             }
         }
     }
