@@ -420,7 +420,7 @@ namespace UnityEngine
         public static float time => (float)Host.clock;
     }
 
-    public enum KeyCode { None, Return, KeypadEnter, Escape, Space }
+    public enum KeyCode { None, Return, KeypadEnter, Escape }
 
     public static class Input
     {

@@ -9,9 +9,9 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, IPhonePlayer, Android, WebGLPlayer }
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, Android, WebGLPlayer }
 
     public static class Debug
     {
@@ -23,9 +23,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
         public static string version { get; set; } = Environment.GetEnvironmentVariable("APP_VERSION") ?? "1.0";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
@@ -33,7 +30,6 @@ namespace UnityEngine
         {
             string text = message?.ToString() ?? "Null";
             Console.WriteLine(type == LogType.Log ? text : $"[{type.ToString().ToLowerInvariant()}] {text}");
-            logMessageReceived?.Invoke(text, "", type);
         }
 
         public static void OpenURL(string url) => Console.WriteLine("[open url] " + url);

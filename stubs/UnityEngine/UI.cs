@@ -151,7 +151,7 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
-        public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+        public enum CharacterValidation { None }
         public class SubmitEvent : UnityEvent<string> { }
 
         public string text { get; set; } = "";
