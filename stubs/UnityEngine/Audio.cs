@@ -76,8 +76,8 @@ namespace UnityEngine
 
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
-            string device = deviceName ?? devices.FirstOrDefault();
-            if (device == null || !devices.Contains(device))
+            string device = Device(deviceName);
+            if (!devices.Contains(device))
             {
                 Debug.LogError("Microphone: no such device.");
                 return null;
@@ -87,31 +87,30 @@ namespace UnityEngine
             return clip;
         }
 
-        public static int GetPosition(string deviceName) =>
-            recordings.TryGetValue(deviceName ?? devices.FirstOrDefault() ?? "", out var recording) ? (int)recording.position : 0;
+        public static int GetPosition(string deviceName) => recordings.TryGetValue(Device(deviceName), out var recording) ? (int)recording.position : 0;
 
-        public static void End(string deviceName) => recordings.Remove(deviceName ?? devices.FirstOrDefault() ?? "");
+        public static void End(string deviceName) => recordings.Remove(Device(deviceName));
 
-        // Fills each recording with a 440 Hz tone for the game time that passed.
+        // A null name means the first device.
+        static string Device(string deviceName) => deviceName ?? devices.FirstOrDefault() ?? "";
+
+        // Fills each recording with a 440 Hz tone for the game time that passed; one that does not
+        // loop stops at the end of its clip.
         internal static void Advance(float deltaTime)
         {
             foreach (string device in recordings.Keys.ToList())
             {
                 var (clip, loop, position) = recordings[device];
-                int from = (int)position, count = (int)(position + deltaTime * clip.frequency) - from;
+                double end = position + deltaTime * clip.frequency;
+                if (!loop) end = Math.Min(end, clip.samples);
                 float[] tone = new float[1];
-                for (int i = 0; i < count; i++)
+                for (int sample = (int)position; sample < (int)end; sample++)
                 {
-                    int sample = (from + i) % clip.samples;
-                    if (sample == 0 && from + i > 0 && !loop)
-                    {
-                        recordings.Remove(device);
-                        break;
-                    }
-                    tone[0] = 0.5f * (float)Math.Sin(2 * Math.PI * 440 * (from + i) / clip.frequency);
-                    clip.SetData(tone, sample);
+                    tone[0] = 0.5f * (float)Math.Sin(2 * Math.PI * 440 * sample / clip.frequency);
+                    clip.SetData(tone, sample % clip.samples);
                 }
-                if (recordings.ContainsKey(device)) recordings[device] = (clip, loop, (position + deltaTime * clip.frequency) % (loop ? clip.samples : double.MaxValue));
+                if (!loop && end >= clip.samples) recordings.Remove(device);
+                else recordings[device] = (clip, loop, end % clip.samples);
             }
         }
     }
