@@ -58,6 +58,9 @@ public class GameSceneController : BaseSceneController
     public UnityEngine.UI.Button sendButton;
     string lastOwnerUsername = "";
     private float localTimer = 90f;
+    // TheClock as last seen by UpdateTimerDisplay and FetchRoomVariables, so a round's end or reset runs once, not on every check while the clock holds.
+    private int lastDisplayedClock = -1;
+    private int lastFetchedClock = -1;
     private UnityEngine.TouchScreenKeyboard keyboard;
     private TMPro.TMP_InputField activeInputField;
     public UnityEngine.UI.Image chatReactionImage;
@@ -434,7 +437,7 @@ public class GameSceneController : BaseSceneController
     private IEnumerator SendPointsUpdate(string username, int acroPoints)
     {
         string url = "https://scores.example/auth/update_points.php";
-        int score = 222;
+        int score = acroPoints;
 
         WWWForm form = new WWWForm();
         form.AddField("username", username);
@@ -1111,11 +1114,12 @@ public class GameSceneController : BaseSceneController
             {
                 localTimer = roomTimer;
             }
-            if (roomTimer == 0)
+            if (roomTimer == 0 && lastDisplayedClock != 0)
             {
                 ResetGameRound();
                 BringItBack.SetActive(true);
             }
+            lastDisplayedClock = roomTimer;
         }
     }
 
@@ -1466,7 +1470,7 @@ public class GameSceneController : BaseSceneController
 
                 votingRound.SetActive(false);
                 MainGameAcro.text = "";
-                StartNextRound();
+                if (lastFetchedClock != 1) StartNextRound();
             }
             else if (roomTimer == 22)
             {
@@ -1497,7 +1501,7 @@ public class GameSceneController : BaseSceneController
                 TimerDisplay.text = $"{timer}s";
             }
 
-
+            lastFetchedClock = roomTimer;
         }
 
         if (room.ContainsVariable("HighScore"))

@@ -165,7 +165,8 @@ unmuteIcon.SetActive(manuallyPaused);
     public void TogglePause(bool pause)
     {
         manuallyPaused = pause;
-        if (pause) audioSource.Pause(); else audioSource.UnPause();
+        // PlayMusic starts the music when nothing has played yet (a silenced start), as ResumeMusic does.
+        if (pause) audioSource.Pause(); else { audioSource.UnPause(); PlayMusic(); }
 
         // Both keys are written, but Start reads only "silencemusic".
         PlayerPrefs.SetInt("MusicPaused", pause ? 1 : 0);

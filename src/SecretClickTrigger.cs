@@ -22,7 +22,8 @@ public class SecretClickTrigger : MonoBehaviour
         while (elapsed < duration)
         {
             // t is taken before elapsed advances, so the first frame sits at the start rotation.
-            target.rotation = Quaternion.Slerp(startRotation, endRotation, elapsed / duration);
+            // Turned by angle, since a Slerp to the 360-degree end (the start again) never moves.
+            target.rotation = startRotation * Quaternion.Euler(0, 0, 360 * elapsed / duration);
             elapsed += Time.deltaTime;
             yield return null;
         }

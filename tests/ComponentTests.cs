@@ -172,6 +172,7 @@ public class ComponentTests : GameTest
         Assert.Equal(new[] { false, false, true, true }, new[] { "MuteButton", "MuteIcon", "UnmuteButton", "UnmuteIcon" }.Select(Active));
 
         Run("click UnmuteButton");
+        Assert.True(MusicManager.Instance.audioSource.isPlaying);
         Restart();
         Assert.True(MusicManager.Instance.audioSource.isPlaying);
         Assert.Equal(new[] { true, true, false, false }, new[] { "MuteButton", "MuteIcon", "UnmuteButton", "UnmuteIcon" }.Select(Active));
@@ -204,15 +205,18 @@ public class ComponentTests : GameTest
     }
 
     [Fact]
-    public void SecretSpinEndsAtItsExactEndRotationAfterHalfASecond()
+    public void SecretSpinTurnsAndEndsAtItsExactEndRotationAfterHalfASecond()
     {
         Scene();
         Transform logo = Get<Transform>("Logo");
-        Quaternion end = logo.rotation * Quaternion.Euler(0f, 0f, 360f);
+        Quaternion start = logo.rotation;
+        Quaternion end = start * Quaternion.Euler(0f, 0f, 360f);
         Run("click SecretSpin");
-        Frames(0.4f);
-        Assert.NotEqual(end, logo.rotation);
-        Frames(0.2f);
+        Frames(0.25f);
+        Quaternion half = logo.rotation;
+        // Half way round, the logo faces the other way: far from its start.
+        Assert.True(Math.Abs(start.x * half.x + start.y * half.y + start.z * half.z + start.w * half.w) < 0.5f);
+        Frames(0.35f);
         Assert.Equal(end, logo.rotation);
     }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Sfs2X;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
@@ -102,14 +103,18 @@ public class RoundTests : GameTest
         StartWeb();
         Scene();
         Run("server set PNTZ_alice 4", "server set Variable1 Old Answer", "server set V1Owner bob");
-        Run("server set TheClock 1", "server set TheClock 50");
+        Run("server set TheClock 1");
+        Frames(1f);
+        Run("server set TheClock 50");
+        Assert.Single(Regex.Matches(Log, "Points check"));
         Assert.Equal("Waiting for answer...", Text("Answer1"));
         Assert.Null(Variable("Variable1"));
         Assert.Null(Variable("V1Owner"));
         Assert.Equal(4, PlayerPrefs.GetInt("Points"));
 
         Run("server set Variable2 Newer", "server set TheClock 0");
-        Frames(0.4f);
+        Frames(1f);
+        Assert.Single(Regex.Matches(Log, "Resetting Game Round"));
         Assert.Equal("Waiting for answer...", Text("Answer2"));
         Assert.True(Active("BringItBack"));
 

@@ -47,7 +47,7 @@ public class WebTests : GameTest
         Scene();
         Run("server set PNTZ_alice 5", "click SyncPoints");
         Assert.Equal(5, PlayerPrefs.GetInt("Points"));
-        Assert.True(Until(() => Log.Contains("points of alice: newPoints=5 score=222")));
+        Assert.True(Until(() => Log.Contains("points of alice: newPoints=5 score=5")));
 
         Run("server set PNTZ_alice 3", "click SyncPoints");
         Assert.Equal(5, PlayerPrefs.GetInt("Points"));
