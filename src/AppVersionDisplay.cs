@@ -23,7 +23,7 @@ public class AppVersionDisplay : MonoBehaviour
     /// </summary>
     private IEnumerator CheckVersion()
     {
-        UnityWebRequest request = UnityWebRequest.Get(versionURL);
+        using UnityWebRequest request = UnityWebRequest.Get(versionURL);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)

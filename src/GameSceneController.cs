@@ -66,6 +66,7 @@ public class GameSceneController : BaseSceneController
     public UnityEngine.UI.Image chatReactionImage;
     public UnityEngine.Sprite lmfaoSprite;
     public UnityEngine.Sprite omfgSprite;
+    private UnityEngine.Sprite omfgReaction; // omfgSprite as assigned; the other reactions load their sprites into omfgSprite
     public GameObject reactionImagePrefab;
     public Transform reactionSpawnParent;
 
@@ -82,6 +83,7 @@ public class GameSceneController : BaseSceneController
     private void Start()
     {
         sfs = gm.GetSfsClient();
+        omfgReaction = omfgSprite;
 
         if (sendButton != null)
         {
@@ -1225,17 +1227,19 @@ public class GameSceneController : BaseSceneController
         UpdatePointsIfHigher();
 
         // Loop through all canvases in the votingRound
+        bool giftReactionsFound = false;
         foreach (Canvas canvas in votingRound.GetComponentsInChildren<Canvas>(true))
         {
             if (canvas.name == "Gift Reactions")
             {
                 canvas.gameObject.SetActive(false);
-                return;
+                giftReactionsFound = true;
+                break;
             }
         }
 
 
-        Debug.LogWarning("Gift Reactions canvas not found inside votingRound.");
+        if (!giftReactionsFound) Debug.LogWarning("Gift Reactions canvas not found inside votingRound.");
         myAnswer.text = "";
         BringItBack.SetActive(true);
 
@@ -1630,7 +1634,7 @@ public class GameSceneController : BaseSceneController
         BringItBack.SetActive(true);
 
         // **Request the Clock Time from SmartFoxServer**
-        sfs.Send(new Sfs2X.Requests.ExtensionRequest("GetClockTime", new Sfs2X.Entities.Data.SFSObject(), currentRoom));
+        sfs.Send(new Sfs2X.Requests.ExtensionRequest("GetClockTime", new Sfs2X.Entities.Data.SFSObject(), sfs.LastJoinedRoom));
 
         // **Force UI Update After Reset**
         Invoke("FetchRoomVariables", 1f);
@@ -1692,7 +1696,7 @@ public class GameSceneController : BaseSceneController
         }
         else if (message.ToLower().Contains("ar-omfg"))
         {
-            ShowReactionImage(omfgSprite);
+            ShowReactionImage(omfgReaction);
             return;
         }
 

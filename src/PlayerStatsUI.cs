@@ -30,7 +30,7 @@ public class PlayerStatsUI : MonoBehaviour
     coinsText.text = $"Coins: {coins}";
     // Coins appear in both coinsText and specialText.
     specialText.text = $"Welcome {username} ({special}) Coins: {coins}";
-    welcomeText.text = $"Welcome {username})\nPoints: {points}\nCoins: {coins}"; // Big banner
+    welcomeText.text = $"Welcome {username}\nPoints: {points}\nCoins: {coins}"; // Big banner
 }
     
 	
@@ -44,7 +44,7 @@ public void UpdateStats(int loonies, int points, int coins, string special)
     pointsText.text = $"Points: {points}";
     coinsText.text = $"Coins: {coins}";
     specialText.text = $"Special: {special}";
-        welcomeText.text = $"Welcome {special})\n Points: {points}Coins: {coins}"; // banner
+        welcomeText.text = $"Welcome {special}\n Points: {points}\nCoins: {coins}"; // banner
 
 }
 

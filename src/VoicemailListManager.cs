@@ -58,11 +58,11 @@ public class VoicemailListManager : MonoBehaviour
         string roomName = GlobalManager.Instance.currentRoomName.Replace(" ", "").Replace("(", "").Replace(")", "").Replace("'", "");
 
         // The query uses the stripped room name, without spaces, parentheses or apostrophes.
-        string listUrl = "https://game-server.example/auth/voicemail/list.php?room=" + roomName;
+        string listUrl = "https://game-server.example/auth/voicemail/list.php?room=" + UnityWebRequest.EscapeURL(roomName);
 
         Debug.Log("🔎 Fetching voicemail list from: " + listUrl);
 
-        UnityWebRequest www = UnityWebRequest.Get(listUrl);
+        using UnityWebRequest www = UnityWebRequest.Get(listUrl);
         yield return www.SendWebRequest();
 
         // On failure the shown list is left as is, and the next poll retries.

@@ -199,9 +199,9 @@ public class ComponentTests : GameTest
         Assert.Equal("Welcome alice (beta) Coins: 0", Text("Special"));
         string[] texts = { "Loonies", "StatsPoints", "StatsCoins", "Special", "Welcome" };
         PlayerStatsUI.Instance.UpdateStats(7, 12, 3, "vip", "bob");
-        Assert.Equal(new[] { "Loonies: 7", "Points: 12", "Coins: 3", "Welcome bob (vip) Coins: 3", "Welcome bob)\nPoints: 12\nCoins: 3" }, texts.Select(Text));
+        Assert.Equal(new[] { "Loonies: 7", "Points: 12", "Coins: 3", "Welcome bob (vip) Coins: 3", "Welcome bob\nPoints: 12\nCoins: 3" }, texts.Select(Text));
         PlayerStatsUI.Instance.UpdateStats(7, 12, 3, "vip");
-        Assert.Equal(new[] { "Loonies: 7", "Points: 12", "Coins: 3", "Special: vip", "Welcome vip)\n Points: 12Coins: 3" }, texts.Select(Text));
+        Assert.Equal(new[] { "Loonies: 7", "Points: 12", "Coins: 3", "Special: vip", "Welcome vip\n Points: 12\nCoins: 3" }, texts.Select(Text));
     }
 
     [Fact]
