@@ -125,9 +125,7 @@ public class GameSceneController : BaseSceneController
 
         foreach (TMPro.TMP_Text acr in acronyms)
         {
-            GameObject buttonObj = acr.transform.parent.GetComponent<UnityEngine.UI.Button>().gameObject;
-            
-            Button button = buttonObj.GetComponent<UnityEngine.UI.Button>();
+            Button button = acr.transform.parent.GetComponent<UnityEngine.UI.Button>();
             button.interactable = true;
         }
 
@@ -439,12 +437,11 @@ public class GameSceneController : BaseSceneController
     private IEnumerator SendPointsUpdate(string username, int acroPoints)
     {
         string url = "https://scores.example/auth/update_points.php";
-        int score = acroPoints;
 
         WWWForm form = new WWWForm();
         form.AddField("username", username);
         form.AddField("newPoints", acroPoints);
-        form.AddField("score", score);
+        form.AddField("score", acroPoints);
 
         using (UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post(url, form))
         {
@@ -462,14 +459,13 @@ public class GameSceneController : BaseSceneController
     private IEnumerator TallyPoints(string username, int acroPoints)
     {
         string url = "https://scores.example/auth/update_points.php";
-        int score = acroPoints;
         WWWForm form = new WWWForm();
         form.AddField("username", username);
 
         int currentPoints = PlayerPrefs.GetInt("Points", 0);
         form.AddField("newPoints", currentPoints);
 
-        form.AddField("score", score);
+        form.AddField("score", acroPoints);
 
         using (UnityEngine.Networking.UnityWebRequest request = UnityEngine.Networking.UnityWebRequest.Post(url, form))
         {
@@ -594,7 +590,7 @@ public class GameSceneController : BaseSceneController
 
     private void OnRoomVariablesUpdate(Sfs2X.Core.BaseEvent evt)
     {
-        Sfs2X.Entities.Room room = (Sfs2X.Entities.Room)((System.Collections.Generic.IDictionary<string, object>)evt.Params)["room"];
+        Sfs2X.Entities.Room room = (Sfs2X.Entities.Room)evt.Params["room"];
 
         if (room == null)
         {
@@ -1501,8 +1497,7 @@ public class GameSceneController : BaseSceneController
             }
             else if (roomTimer < 23 && roomTimer > 0)
             {
-                int timer = roomTimer;
-                TimerDisplay.text = $"{timer}s";
+                TimerDisplay.text = $"{roomTimer}s";
             }
 
             lastFetchedClock = roomTimer;
