@@ -49,7 +49,7 @@ namespace Sfs2X
         public static void SendPublicMessage(string roomName, string userName, string message)
         {
             Room room = Find(roomName);
-            Say(room, room?.users.FirstOrDefault(u => u.Name == userName) ?? new User(++nextId, userName), message);
+            Say(room, room?.users.FirstOrDefault(u => u.Name == userName) ?? new User(userName), message);
         }
 
         static Room Find(string roomName)
@@ -77,8 +77,7 @@ namespace Sfs2X
         internal static void Login(SmartFox client, string userName, string zone)
         {
             client.zone = zone;
-            int id = ++nextId;
-            client.MySelf = new User(id, string.IsNullOrEmpty(userName) ? "Guest#" + id : userName);
+            client.MySelf = new User(string.IsNullOrEmpty(userName) ? "Guest#" + ++nextId : userName);
             client.Enqueue(SFSEvent.LOGIN, new Dictionary<string, object> { ["user"] = client.MySelf, ["zone"] = zone });
         }
 
@@ -88,7 +87,7 @@ namespace Sfs2X
             Room room = rooms.FirstOrDefault(r => r.zone == client.zone && r.Name == roomName);
             if (room == null)
             {
-                room = new Room(++nextId, roomName, client.zone);
+                room = new Room(roomName, client.zone);
                 rooms.Add(room);
                 foreach (SmartFox other in clients.Where(c => c != client && c.MySelf != null && c.zone == room.zone))
                     other.Enqueue(SFSEvent.ROOM_ADD, new Dictionary<string, object> { ["room"] = room });

@@ -119,13 +119,11 @@ namespace Sfs2X.Entities
 {
     public class User
     {
-        public User(int id, string name)
+        public User(string name)
         {
-            Id = id;
             Name = name;
         }
 
-        public int Id { get; }
         public string Name { get; }
     }
 
@@ -135,17 +133,14 @@ namespace Sfs2X.Entities
         internal readonly List<RoomVariable> variables = new List<RoomVariable>();
         internal readonly string zone;
 
-        internal Room(int id, string name, string zone)
+        internal Room(string name, string zone)
         {
-            Id = id;
             Name = name;
             this.zone = zone;
         }
 
-        public int Id { get; }
         public string Name { get; }
         public int UserCount => users.Count;
-        public List<User> UserList => users.ToList();
         public RoomVariable GetVariable(string name) => variables.FirstOrDefault(v => v.Name == name);
         public bool ContainsVariable(string name) => GetVariable(name) != null;
         public List<RoomVariable> GetVariables() => variables.ToList();
@@ -168,7 +163,6 @@ namespace Sfs2X.Entities.Variables
     public interface RoomVariable
     {
         string Name { get; }
-        object Value { get; }
         string GetStringValue();
         int GetIntValue();
         bool IsNull();
