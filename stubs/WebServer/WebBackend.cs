@@ -77,8 +77,11 @@ namespace WebServer
             app.MapPost("/auth/update_coins.php", async (HttpRequest request) =>
             {
                 IFormCollection form = await request.ReadFormAsync();
-                var player = Player(players, form["username"]);
-                lock (players) players[form["username"]] = (player.points, player.score, form["newCoins"]);
+                lock (players)
+                {
+                    var player = Player(players, form["username"]);
+                    players[form["username"]] = (player.points, player.score, form["newCoins"]);
+                }
                 Console.WriteLine($"[web] coins of {form["username"]}: newCoins={form["newCoins"]}");
                 return "OK";
             });
